@@ -1,0 +1,244 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.OleDb;
+using System.Data.SqlClient;
+using System.IO;
+
+namespace ExecuteSql
+{
+    class cSqlExecute
+    {
+        //procedure retorna string 
+        public static string SqlExec(string sProc, string sXml, string sCon)
+        {
+            string strSql;
+
+            strSql = "exec " + sProc + " @sXml";
+
+            try
+            {
+                using (SqlConnection con = new SqlConnection(sCon))
+                {
+                    SqlCommand cmd = new SqlCommand(strSql, con);
+                    // A null XML becomes an empty string, because AddWithValue with a null value
+                    // leaves the parameter without a value and the call fails.
+                    cmd.Parameters.AddWithValue("@sXml", sXml ?? string.Empty);
+                    // Allows up to 240 seconds per call, against the SqlCommand default of 30.
+                    cmd.CommandTimeout = 240;
+                    con.Open();
+                    // If the procedure returns no rows, ExecuteScalar yields null and ToString
+                    // throws; that error comes back as message text.
+                    string strRetorno = cmd.ExecuteScalar().ToString();
+                    return strRetorno;
+                }
+            }
+
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+        //return string dataset
+        public static DataSet SqlConsultaDs(string strQuery, string sCon)
+        {
+            DataSet ds = new DataSet();
+            try
+            {
+                using (SqlConnection con = new SqlConnection(sCon))
+                {
+                    using (SqlDataAdapter adp = new SqlDataAdapter(strQuery, con))
+                    {
+
+                        adp.SelectCommand.Connection.Open();
+                        adp.Fill(ds, "ConsultaDs");
+                        adp.SelectCommand.Connection.Close();
+
+
+                        return ds;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Write("Erro: " + ex.Message.ToString());
+                return ds;
+            }
+        }
+        //return string datatable
+        public static DataTable SqlConsultaDt(string strQuery, string sCon)
+        {
+            using (System.Data.DataTable dt = new System.Data.DataTable())
+            {
+                using (var da = new System.Data.SqlClient.SqlDataAdapter(strQuery,sCon))
+                {
+                    da.Fill(dt);
+                    return dt;
+                }
+            }
+        }
+        //return string dataset structire
+        public static DataSet SqlConsultaDsStruct(string strQuery, string sCon)
+        {
+            string strTmpTb;
+            
+            DataSet ds = new DataSet();
+
+            // The name depends only on the millisecond (0 to 999), so two calls in the same
+            // millisecond on one database pick the same table name.
+            strTmpTb = "Tmp" + DateTime.Now.Millisecond.ToString();
+
+            // Takes the text between the first "select " and the first "from" after it, and
+            // matching is case-sensitive; a query in upper case gives an empty list.
+            string strCampos = getBetween(strQuery,"select ", "from");
+
+            // Replace changes every occurrence of the column list, not only the first one.
+            string strQueryInto = ((strQuery.Replace(strCampos, strCampos + " into " + strTmpTb + " ")));
+            string strQueryStruct = "select table_name, COLUMN_NAME, DATA_TYPE, CHARACTER_MAXIMUM_LENGTH, NUMERIC_PRECISION, NUMERIC_SCALE "
+                + "from information_schema.columns where TABLE_NAME in ('" + strTmpTb + "')";
+
+            // One batch returns two result sets, the column metadata at index 0 and the rows at
+            // index 1; the temporary table is dropped at the end.
+            strQueryInto = strQueryInto + "; " + strQueryStruct + "; " + "select * from " + strTmpTb + "; Drop Table " + strTmpTb + ";";
+
+            try
+            {
+                using (SqlConnection con = new SqlConnection(sCon))
+                {
+                    using (SqlDataAdapter adp = new SqlDataAdapter(strQueryInto, con))
+                    {
+
+                        adp.SelectCommand.Connection.Open();
+                        adp.Fill(ds);
+                        adp.SelectCommand.Connection.Close();
+
+                        return ds;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Write("Erro: " + ex.Message.ToString());
+                return ds;
+            }
+        }
+        //return Dbf and return full name Dbf
+        public static string SqlConsultaDbf(string strQuery, string sCon)
+        {
+            DataSet dsConsulta = new DataSet();
+
+            dsConsulta = SqlConsultaDsStruct(strQuery,sCon);
+            
+            ArrayList aCampos = new ArrayList();
+
+            string sDirDBF;
+            sDirDBF = "tmp";
+
+            if (System.IO.File.Exists(@"c:\temp\" + sDirDBF + ".dbf"))
+            { 
+                System.IO.File.Delete(@"c:\temp\" + sDirDBF + ".dbf");
+            }
+
+            string strCriaBase;
+            
+            strCriaBase = "create table " + sDirDBF + " (";
+
+            foreach (DataRow dr in dsConsulta.Tables[0].Rows)
+            {
+                string strCampo = dr[1].ToString();
+                string strTipo = dr[2].ToString();
+                // Types outside this list go to the DDL under their SQL Server name; numeric
+                // becomes Double, and bit is stored as text.
+                switch (strTipo)
+                {
+                    case "varchar":
+                        strTipo = "varchar(" + dr[3].ToString() + ")";
+                        break;
+                    case "char":
+                        strTipo = "varchar(" + dr[3].ToString() + ")";
+                        break;
+                    case "int":
+                        strTipo = "int";
+                        break;
+                    case "numeric":
+                        strTipo = "Double";
+                        break;
+                    case "smallint" :
+                        strTipo = "int";
+                        break;
+                    case "datetime":
+                        strTipo = "TimeStamp";
+                        break;
+                    case "bit":
+                        strTipo = "varchar(10)";
+                        break;
+                }
+                //Montando tipo da base
+                strCriaBase = strCriaBase + "[" + strCampo + "] " + strTipo + ",";
+
+                aCampos.Add(strCampo);
+            }
+            // Strips the trailing comma; an empty metadata set leaves "create table tmp )" and the
+            // DDL fails.
+            strCriaBase = strCriaBase.Substring(0, strCriaBase.Length-1) + ")";
+
+   
+            OleDbConnection myOleDbConnection;
+            OleDbCommand myOleDbCommand;
+
+            myOleDbConnection = new OleDbConnection(GetConnection(@"C:\Temp"));
+            myOleDbCommand = new OleDbCommand();
+            myOleDbCommand.Connection = myOleDbConnection;
+            myOleDbConnection.Open();
+
+            //Criar a base
+            myOleDbCommand.CommandText = strCriaBase;
+            myOleDbCommand.ExecuteNonQuery();
+
+            //Criar dados
+            foreach (DataRow dr in dsConsulta.Tables[1].Rows)
+            {
+                string strInsereBase;
+                strInsereBase = "insert into " + sDirDBF + " values(";
+                for (int i = 0; i < (aCampos.Count); i++)
+                {
+                        // Every value is written as a quoted literal whatever its column type, so
+                        // the Jet provider has to convert it; quotes are doubled first.
+                        strInsereBase = strInsereBase + "'" + ReplaceEscape(dr[(aCampos[i].ToString())].ToString()) + "',";
+                }
+                strInsereBase = strInsereBase.Substring(0, strInsereBase.Length - 1) + ")";
+
+                myOleDbCommand.CommandText = strInsereBase;
+                myOleDbCommand.ExecuteNonQuery();
+
+            };
+            myOleDbConnection.Close();
+
+            return @"c:\temp\" + sDirDBF + ".dbf";
+
+        }
+        private static string GetConnection(string path)
+        {
+            return @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" +  path + ";Extended Properties=dBASE IV;";
+        }
+        //Duplica aspas simples
+        public static string ReplaceEscape(string str)
+        {
+           str = str.Replace("'", "''");
+
+
+            return str;
+        }
+        //Retorna valor entre  strSource
+        public static string getBetween(string strSource, string strStart, string strEnd)
+        {
+            if (strSource.Contains(strStart) && strSource.Contains(strEnd))
+            {
+                int iStart = strSource.IndexOf(strStart, 0) + strStart.Length;
+                int iEnd = strSource.IndexOf(strEnd, iStart);
+                return strSource.Substring(iStart, iEnd - iStart);
+            }
+            return "";
+        }
+    }
+}
