@@ -7,7 +7,7 @@ using System.IO;
 
 namespace ExecuteSql
 {
-    class cSqlExecute
+    public class cSqlExecute
     {
         //procedure retorna string 
         public static string SqlExec(string sProc, string sXml, string sCon)
