@@ -84,7 +84,7 @@ namespace SqlServer
                         Send(stream, ((MemoryStream)reply.BaseStream).ToArray());
                     }
                 }
-                catch (EndOfStreamException)
+                catch (IOException)
                 {
                 }
             }
