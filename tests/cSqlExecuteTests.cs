@@ -55,6 +55,9 @@ namespace Tests
             Assert.Equal(new object[] { "Cidade", "varchar", "20" }, new[] { ds.Tables[0].Rows[1][1], ds.Tables[0].Rows[1][2], ds.Tables[0].Rows[1][3] });
             Assert.Equal(2, ds.Tables[1].Rows.Count);
             Assert.Empty(cSqlExecute.SqlConsultaDt("select table_name from information_schema.tables where table_name like 'Tmp%'", Service1.sCon).Rows);
+            ds = cSqlExecute.SqlConsultaDsStruct("SELECT Nome FROM ClienteStruct WHERE Nome = 'Ana'", Service1.sCon);
+            Assert.Equal("Nome", Assert.Single(ds.Tables[0].Select())[1]);
+            Assert.Equal("Ana", Assert.Single(ds.Tables[1].Select())[0]);
         }
 
         [Fact]
@@ -62,7 +65,7 @@ namespace Tests
         {
             Assert.Equal("a, b ", cSqlExecute.getBetween("select a, b from t", "select ", "from"));
             Assert.Equal("", cSqlExecute.getBetween("select a from t", "select ", "where"));
-            Assert.Equal("", cSqlExecute.getBetween("SELECT a FROM t", "select ", "from"));
+            Assert.Equal("a ", cSqlExecute.getBetween("SELECT a FROM t", "select ", "from"));
             Assert.Equal("D''Ávila", cSqlExecute.ReplaceEscape("D'Ávila"));
         }
     }

@@ -84,16 +84,14 @@ namespace ExecuteSql
             
             DataSet ds = new DataSet();
 
-            // The name depends only on the millisecond (0 to 999), so two calls in the same
-            // millisecond on one database pick the same table name.
-            strTmpTb = "Tmp" + DateTime.Now.Millisecond.ToString();
+            // A new name for each call, so calls at the same time on one database do not share a table.
+            strTmpTb = "Tmp" + Guid.NewGuid().ToString("N");
 
-            // Takes the text between the first "select " and the first "from" after it, and
-            // matching is case-sensitive; a query in upper case gives an empty list.
+            // Takes the text between the first "select " and the first "from" after it, in any case.
             string strCampos = getBetween(strQuery,"select ", "from");
 
-            // Replace changes every occurrence of the column list, not only the first one.
-            string strQueryInto = ((strQuery.Replace(strCampos, strCampos + " into " + strTmpTb + " ")));
+            // The "into" goes after the column list that follows the first "select " only.
+            string strQueryInto = ((strQuery.Insert(strQuery.IndexOf("select ", StringComparison.OrdinalIgnoreCase) + "select ".Length + strCampos.Length, " into " + strTmpTb + " ")));
             string strQueryStruct = "select table_name, COLUMN_NAME, DATA_TYPE, CHARACTER_MAXIMUM_LENGTH, NUMERIC_PRECISION, NUMERIC_SCALE "
                 + "from information_schema.columns where TABLE_NAME in ('" + strTmpTb + "')";
 
@@ -202,9 +200,9 @@ namespace ExecuteSql
                 strInsereBase = "insert into " + sDirDBF + " values(";
                 for (int i = 0; i < (aCampos.Count); i++)
                 {
-                        // Every value is written as a quoted literal whatever its column type, so
-                        // the Jet provider has to convert it; quotes are doubled first.
-                        strInsereBase = strInsereBase + "'" + ReplaceEscape(dr[(aCampos[i].ToString())].ToString()) + "',";
+                        // A NULL is written as null; every other value as a quoted literal whatever
+                        // its column type, so the Jet provider has to convert it; quotes are doubled first.
+                        strInsereBase = strInsereBase + (dr.IsNull(aCampos[i].ToString()) ? "null," : "'" + ReplaceEscape(dr[(aCampos[i].ToString())].ToString()) + "',");
                 }
                 strInsereBase = strInsereBase.Substring(0, strInsereBase.Length - 1) + ")";
 
@@ -232,10 +230,10 @@ namespace ExecuteSql
         //Retorna valor entre  strSource
         public static string getBetween(string strSource, string strStart, string strEnd)
         {
-            if (strSource.Contains(strStart) && strSource.Contains(strEnd))
+            if (strSource.IndexOf(strStart, StringComparison.OrdinalIgnoreCase) >= 0 && strSource.IndexOf(strEnd, StringComparison.OrdinalIgnoreCase) >= 0)
             {
-                int iStart = strSource.IndexOf(strStart, 0) + strStart.Length;
-                int iEnd = strSource.IndexOf(strEnd, iStart);
+                int iStart = strSource.IndexOf(strStart, 0, StringComparison.OrdinalIgnoreCase) + strStart.Length;
+                int iEnd = strSource.IndexOf(strEnd, iStart, StringComparison.OrdinalIgnoreCase);
                 return strSource.Substring(iStart, iEnd - iStart);
             }
             return "";
