@@ -61,7 +61,7 @@ namespace ExecuteSql
             }
             catch (Exception ex)
             {
-                Console.Write("Erro: " + ex.Message.ToString());
+                Console.Write("Erro: " + ex.Message);
                 return ds;
             }
         }
@@ -91,7 +91,7 @@ namespace ExecuteSql
             string strCampos = getBetween(strQuery,"select ", "from");
 
             // The "into" goes after the column list that follows the first "select " only.
-            string strQueryInto = ((strQuery.Insert(strQuery.IndexOf("select ", StringComparison.OrdinalIgnoreCase) + "select ".Length + strCampos.Length, " into " + strTmpTb + " ")));
+            string strQueryInto = strQuery.Insert(strQuery.IndexOf("select ", StringComparison.OrdinalIgnoreCase) + "select ".Length + strCampos.Length, " into " + strTmpTb + " ");
             string strQueryStruct = "select table_name, COLUMN_NAME, DATA_TYPE, CHARACTER_MAXIMUM_LENGTH, NUMERIC_PRECISION, NUMERIC_SCALE "
                 + "from information_schema.columns where TABLE_NAME in ('" + strTmpTb + "')";
 
@@ -116,7 +116,7 @@ namespace ExecuteSql
             }
             catch (Exception ex)
             {
-                Console.Write("Erro: " + ex.Message.ToString());
+                Console.Write("Erro: " + ex.Message);
                 return ds;
             }
         }
@@ -198,11 +198,11 @@ namespace ExecuteSql
             {
                 string strInsereBase;
                 strInsereBase = "insert into " + sDirDBF + " values(";
-                for (int i = 0; i < (aCampos.Count); i++)
+                for (int i = 0; i < aCampos.Count; i++)
                 {
                         // A NULL is written as null; every other value as a quoted literal whatever
                         // its column type, so the Jet provider has to convert it; quotes are doubled first.
-                        strInsereBase = strInsereBase + (dr.IsNull(aCampos[i].ToString()) ? "null," : "'" + ReplaceEscape(dr[(aCampos[i].ToString())].ToString()) + "',");
+                        strInsereBase = strInsereBase + (dr.IsNull(aCampos[i].ToString()) ? "null," : "'" + ReplaceEscape(dr[aCampos[i].ToString()].ToString()) + "',");
                 }
                 strInsereBase = strInsereBase.Substring(0, strInsereBase.Length - 1) + ")";
 

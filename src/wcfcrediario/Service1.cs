@@ -33,7 +33,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -50,7 +50,7 @@ namespace wcfcrediario
 
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -66,7 +66,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -87,7 +87,7 @@ namespace wcfcrediario
 
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -104,7 +104,7 @@ namespace wcfcrediario
 
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -121,7 +121,7 @@ namespace wcfcrediario
 
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -138,7 +138,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -155,7 +155,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -173,7 +173,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -187,7 +187,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -201,7 +201,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -219,7 +219,7 @@ namespace wcfcrediario
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
