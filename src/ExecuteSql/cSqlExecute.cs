@@ -129,17 +129,17 @@ namespace ExecuteSql
             
             ArrayList aCampos = new ArrayList();
 
-            string sDirDBF;
-            sDirDBF = "tmp";
+            string sNomeDBF;
+            sNomeDBF = "tmp";
 
-            if (System.IO.File.Exists(@"c:\temp\" + sDirDBF + ".dbf"))
+            if (System.IO.File.Exists(@"c:\temp\" + sNomeDBF + ".dbf"))
             { 
-                System.IO.File.Delete(@"c:\temp\" + sDirDBF + ".dbf");
+                System.IO.File.Delete(@"c:\temp\" + sNomeDBF + ".dbf");
             }
 
             string strCriaBase;
             
-            strCriaBase = "create table " + sDirDBF + " (";
+            strCriaBase = "create table " + sNomeDBF + " (";
 
             foreach (DataRow dr in dsConsulta.Tables[0].Rows)
             {
@@ -197,7 +197,7 @@ namespace ExecuteSql
             foreach (DataRow dr in dsConsulta.Tables[1].Rows)
             {
                 string strInsereBase;
-                strInsereBase = "insert into " + sDirDBF + " values(";
+                strInsereBase = "insert into " + sNomeDBF + " values(";
                 for (int i = 0; i < aCampos.Count; i++)
                 {
                         // A NULL is written as null; every other value as a quoted literal whatever
@@ -212,7 +212,7 @@ namespace ExecuteSql
             };
             myOleDbConnection.Close();
 
-            return @"c:\temp\" + sDirDBF + ".dbf";
+            return @"c:\temp\" + sNomeDBF + ".dbf";
 
         }
         private static string GetConnection(string path)
